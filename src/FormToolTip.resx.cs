@@ -1,0 +1,3 @@
+internal class StateStore {
+    internal static System.Collections.Hashtable Entries;
+}
