@@ -48,7 +48,7 @@ namespace Mordor.Tests
 				.Invoke(Target, new object[] { Member(Target, "labelOK"), EventArgs.Empty });
 		}
 
-		private static object Member(Form Target, string Name)
+		public static object Member(Form Target, string Name)
 		{
 			return Target.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Target);
 		}

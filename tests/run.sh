@@ -14,4 +14,5 @@ dotnet build tests/Mordor.Tests.csproj
 dotnet build example/Example.csproj
 export Mordor_ConnectionString=$(bash stubs/postgres.sh)
 Packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
-xvfb-run -a mono "$Packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Mordor.Tests.dll
+# 测试若停在 MessageBox 上, 到时即失败.
+timeout 900 xvfb-run -a mono "$Packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Mordor.Tests.dll
