@@ -128,8 +128,8 @@ namespace Mordor
 					Text = TextSize;
 			}
 			// Modify the height and width of the form
-			this.Height =  (int)(StrTokens.Length * Text.Height);
-			this.Width  =  (int)Text.Width;
+			this.Height =  (int)(StrTokens.Length * Text.Height) + this.Height - textBoxToolTip.Height;
+			this.Width  =  (int)Text.Width + this.Width - textBoxToolTip.Width;
 			// Set the tooltip text (allowing multiline tooltips).
 			textBoxToolTip.Text = StrTip;
 		}
