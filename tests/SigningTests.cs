@@ -13,6 +13,7 @@ namespace Mordor.Tests
 		{
 			FormPostil.DBPostil = TestDatabase.Open();
 			FormRevision.DBRevision = FormPostil.DBPostil;
+			FormPostil.PasswordReadable = null;
 			FormRevision.PasswordReadable = null;
 		}
 
@@ -58,7 +59,7 @@ namespace Mordor.Tests
 		[Fact]
 		public void SignsAnAnnotation()
 		{
-			TestDatabase.AddDoctor("postil1", "王医生", "pw1", "2");
+			TestDatabase.AddDoctor("postil1", "王医生", new FormPostil().UHIDCoded("pw1"), "2");
 
 			TestDatabase.Sign(NewPostil("P-1", "请复查血常规", ""), "postil1", "pw1");
 
@@ -68,12 +69,15 @@ namespace Mordor.Tests
 			Assert.Equal(1, Rows.Rows.Count);
 			Assert.Equal(3, (int)Rows.Rows[0]["SIGN_TYPE"]);
 			Assert.Equal("入院记录", Rows.Rows[0]["SIGN_TITLE"]);
+
+			TestDatabase.Sign(NewPostil("P-2", "请复查血常规", "postil1"), "postil1", "pw1");
+			Assert.Equal(1, TestDatabase.Signed("P-2").Rows.Count);
 		}
 
 		[Fact]
 		public void SignsARevision()
 		{
-			TestDatabase.AddDoctor("revision1", "陈医生", "pw2", "2");
+			TestDatabase.AddDoctor("revision1", "陈医生", new FormRevision().UHIDCoded("pw2"), "2");
 
 			TestDatabase.Sign(NewRevision("R-1", "发热38.5℃", "体温正常", ""), "revision1", "pw2");
 

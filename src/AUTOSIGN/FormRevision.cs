@@ -498,7 +498,7 @@ namespace Mordor
 				if(textBoxPassword.Text.Trim() == "")
 					SentenceSql = "SELECT MEDIC_NAME, UMID, USERNAME, PASSWORD FROM MEDIC_BASE WHERE USERNAME = '" + SqlQuote(textBoxUserName.Text.Trim()) + "' AND (PASSWORD IS NULL OR PASSWORD = '')";
 				else
-					SentenceSql = "SELECT MEDIC_NAME, UMID, USERNAME, PASSWORD FROM MEDIC_BASE WHERE USERNAME = '" + SqlQuote(textBoxUserName.Text.Trim()) + "' AND (PASSWORD='" + SqlQuote(textBoxPassword.Text.Trim()) + "')";
+					SentenceSql = "SELECT MEDIC_NAME, UMID, USERNAME, PASSWORD FROM MEDIC_BASE WHERE USERNAME = '" + SqlQuote(textBoxUserName.Text.Trim()) + "' AND (PASSWORD='" + SqlQuote(PasswordReadable == "TRUE" ? textBoxPassword.Text.Trim() : UHIDCoded(textBoxPassword.Text.Trim())) + "')";
 								
 				iReturnValue = DBRevision.CommonSql(SentenceSql, ref dataSetOBJ);
 				switch (iReturnValue)

@@ -80,7 +80,7 @@ namespace Mordor
 				else
 					SqlString = "SELECT MEDIC_NAME, UMID, USERNAME, PASSWORD FROM MEDIC_BASE " +
 						"WHERE USERNAME = '" + SqlQuote(this.textBoxUserName.Text.Trim()) + "' AND (PASSWORD='" +
-						SqlQuote(this.textBoxPassword.Text.Trim()) + "')";
+						SqlQuote(PasswordReadable == "TRUE" ? this.textBoxPassword.Text.Trim() : UHIDCoded(this.textBoxPassword.Text.Trim())) + "')";
 
 				ReturnValue = DBPostil.CommonSql(SqlString, ref DS);
 				switch(ReturnValue)
@@ -214,7 +214,7 @@ namespace Mordor
 				//用新的存储过程验证签名医生身份.				
 				ReturnValue = DBPostil.SignatureTest(
 					this.textBoxUserName.Text.Trim(),
-					this.textBoxPassword.Text.Trim(),
+					PasswordReadable == "TRUE" ? this.textBoxPassword.Text.Trim() : UHIDCoded(this.textBoxPassword.Text.Trim()),
 					ref DBRealName,
 					ref DBUserID,
 					BasicDoctor,
