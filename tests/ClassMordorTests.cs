@@ -25,6 +25,15 @@ namespace Mordor.Tests
 		public void PreviewsAnElementInItsStyle()
 		{
 			Assert.Equal("体温例值-1℃，脉搏例值-2次/分。", Generate(Element));
+
+			XmlDocument Doc = new XmlDocument();
+			Doc.LoadXml("<Element><SubItem Arrange=\"Separate\"><咳嗽 Relay=\"咳嗽\" /><体温 Relay=\"体温@℃\" /></SubItem></Element>");
+			ClassMordor Mordor = new ClassMordor();
+			Mordor.GenerateMordors(Doc);
+			Mordor.textBoxValues[0].Text = "有";
+			Mordor.textBoxValues[1].Text = "37.2";
+			Assert.Equal("咳嗽，体温37.2℃。", Mordor.GenerateMordors("Separate"));
+			Assert.Equal("咳嗽，体温37.2℃。", Mordor.GenerateMordors("Separates"));
 		}
 
 		[Fact]

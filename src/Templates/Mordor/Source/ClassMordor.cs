@@ -619,7 +619,7 @@ namespace Mordor
 				else
 				{
 					if(textBoxValues[i].Text.Trim()=="有" || textBoxValues[i].Text.Trim()=="是")
-						if(StringReturn.Trim()!=null && !StringReturn.EndsWith("，"))
+						if(StringReturn.Trim()!="" && !StringReturn.EndsWith("，"))
 							StringReturn=StringReturn+"，"+formats[i].Replace("@","");
 						else
 							StringReturn+=formats[i].Replace("@","");
@@ -1856,7 +1856,7 @@ if (StringReturn.StartsWith("SDF1Y"))
 				else
 				{
 					if(textBoxValues[i].Text.Trim()=="有" || textBoxValues[i].Text.Trim()=="是")
-						if(StringReturn.Trim()!=null && !StringReturn.EndsWith("，"))
+						if(StringReturn.Trim()!="" && !StringReturn.EndsWith("，"))
 							StringReturn=StringReturn+"，"+formats[i].Replace("@","");
 						else
 							StringReturn+=formats[i].Replace("@","");
