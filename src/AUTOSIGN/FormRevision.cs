@@ -389,7 +389,7 @@ namespace Mordor
 
 		private void label_Click(object sender, System.EventArgs e)
 		{
-			string SentenceSql = "";
+			string DBRealName = "";
 
 			if (sender == labelOK)
 			{
@@ -399,11 +399,11 @@ namespace Mordor
 						UserMessage("目前没有输入要修改的内容。", null);
 					return;
 				}
-				if (VisitDBRevision(ref SentenceSql))
+				if (VisitDBRevision(ref DBRealName))
 				{
-					StrPaste = StrHeader + SentenceSql + " " + labelNameAndDate.Text.Trim() + "\r\n" + StrTailer +
+					StrPaste = StrHeader + DBRealName + " " + labelNameAndDate.Text.Trim() + "\r\n" + StrTailer +
 						"<STRIKE><FONT color=\"#FF0000\">" + (textBoxTarget.Text.Trim() == "" ? " " : textBoxTarget.Text.Trim()) + "</FONT></STRIKE>" + 
-						textBoxModifyTo.Text.Trim() + StrHeader + SentenceSql + "\r\n" + labelNameAndDate.Text.Trim() + StrTailer;
+						textBoxModifyTo.Text.Trim() + StrHeader + DBRealName + "\r\n" + labelNameAndDate.Text.Trim() + StrTailer;
 					if(RevisionOK != null)
 						RevisionOK(StrPaste, null);
 					textBoxTarget.Text = "";
@@ -554,11 +554,11 @@ namespace Mordor
 			}
 			else
 			{
-				string PasswordDecoded = textBoxPassword.Text.Trim();
+				string PasswordCoded = textBoxPassword.Text.Trim();
 				if(PasswordReadable != "TRUE")
-					PasswordDecoded = UHIDCoded(textBoxPassword.Text.Trim());
+					PasswordCoded = UHIDCoded(textBoxPassword.Text.Trim());
 
-				iReturnValue = DBRevision.SignatureTest(textBoxUserName.Text.Trim(), PasswordDecoded, ref DBRealName, ref DBUMID, BasicDoctor, true);
+				iReturnValue = DBRevision.SignatureTest(textBoxUserName.Text.Trim(), PasswordCoded, ref DBRealName, ref DBUMID, BasicDoctor, true);
 				if(iReturnValue == 0)
 				{
 					if(DBRevision.DatabaseType() == "SQL_SERVER")
@@ -609,56 +609,56 @@ namespace Mordor
 			byte[] BytesOfMatrix = new byte[0];
 			byte[] BytesForExport = new byte[0];
 			int BytesOfLocalLocation = 0;
-			int localInteger = 0;
-			int localInteger1 = 0;
-			int localInteger2 = 0;
-			int localInteger3 = 0;
-			int localInteger4 = 0;
+			int MedQuotientValue = 0;
+			int MedRemainderValue = 0;
+			int MatchPlace = 0;
+			int TobeRetLastValue = 0;
+			int SourceSumValue = 0;
 
 			// 计算加密起始值
 			if(BytesOfPrimary.Length == 0)
 				return "";
 			for(int i=0;i<BytesOfPrimary.Length;i++)
 			{
-				if(localInteger4 > 721)
-					localInteger4 = 127;
-				localInteger4 = localInteger4 + BytesOfPrimary[i] + i % 4;
+				if(SourceSumValue > 721)
+					SourceSumValue = 127;
+				SourceSumValue = SourceSumValue + BytesOfPrimary[i] + i % 4;
 			}
-			localInteger4 += localInteger4 % 37;
-			localInteger3 = localInteger4 + localInteger4 % 21;
+			SourceSumValue += SourceSumValue % 37;
+			TobeRetLastValue = SourceSumValue + SourceSumValue % 21;
 
-			if(localInteger4 > 255)
-				localInteger4 = localInteger4 % 256;
-			if(localInteger4 > 90)
-				localInteger4 = (int)(localInteger4 / 3);
-			if(localInteger4 < 65)
+			if(SourceSumValue > 255)
+				SourceSumValue = SourceSumValue % 256;
+			if(SourceSumValue > 90)
+				SourceSumValue = (int)(SourceSumValue / 3);
+			if(SourceSumValue < 65)
 			{
-				localInteger4 = localInteger4 + 26;
-				if(localInteger4 < 65)
-					localInteger4 += 26;
-				if(localInteger4 < 65)
-					localInteger4 += 26;
+				SourceSumValue = SourceSumValue + 26;
+				if(SourceSumValue < 65)
+					SourceSumValue += 26;
+				if(SourceSumValue < 65)
+					SourceSumValue += 26;
 			}
 
-			if(localInteger3 > 255)
-				localInteger3 = localInteger3 % 256;
-			if(localInteger3 > 90)
-				localInteger3 = (int)(localInteger3 / 3);
-			if(localInteger3 < 65)
+			if(TobeRetLastValue > 255)
+				TobeRetLastValue = TobeRetLastValue % 256;
+			if(TobeRetLastValue > 90)
+				TobeRetLastValue = (int)(TobeRetLastValue / 3);
+			if(TobeRetLastValue < 65)
 			{
-				localInteger3 = localInteger3 + 26;
-				if(localInteger3 < 65)
-					localInteger3 += 26;
-				if(localInteger3 < 65)
-					localInteger3 += 26;
+				TobeRetLastValue = TobeRetLastValue + 26;
+				if(TobeRetLastValue < 65)
+					TobeRetLastValue += 26;
+				if(TobeRetLastValue < 65)
+					TobeRetLastValue += 26;
 			}
 
 			// 调用来自加密起始值的矩陈
-			BytesOfMatrix = UHIDMatrix(localInteger4, BytesOfPrimary.Length);
+			BytesOfMatrix = UHIDMatrix(SourceSumValue, BytesOfPrimary.Length);
 
 			// 按照矩阵插入校验数据
 			BytesForExport = new byte[BytesOfPrimary.Length * 2 + BytesOfMatrix.Length + 2];
-			BytesForExport[0] = (byte)localInteger4;
+			BytesForExport[0] = (byte)SourceSumValue;
 			BytesOfLocalLocation = 1;
 			for(int i=0;i<BytesOfPrimary.Length;i++)
 			{
@@ -666,22 +666,22 @@ namespace Mordor
 				{
 					if(i == BytesOfMatrix[j])
 					{
-						localInteger2 = localInteger4 + (j + 1) * 66 % 26;
-						if(localInteger2 > 90)
-							localInteger2 -= 26;
-						BytesForExport[BytesOfLocalLocation + i] = (byte)(localInteger2);
+						MatchPlace = SourceSumValue + (j + 1) * 66 % 26;
+						if(MatchPlace > 90)
+							MatchPlace -= 26;
+						BytesForExport[BytesOfLocalLocation + i] = (byte)(MatchPlace);
 						BytesOfLocalLocation++;
 						break;
 					}
 				}
-				BytesOfPrimary[i] = (byte)(BytesOfPrimary[i] + localInteger3 + 19);
-				localInteger = (int)(BytesOfPrimary[i] / 26);
-				localInteger1 = (int)(BytesOfPrimary[i] % 26);
-				BytesForExport[BytesOfLocalLocation + i] = (byte)(localInteger + 65);
-				BytesForExport[BytesOfLocalLocation + i + 1] = (byte)(localInteger1 + 65);
+				BytesOfPrimary[i] = (byte)(BytesOfPrimary[i] + TobeRetLastValue + 19);
+				MedQuotientValue = (int)(BytesOfPrimary[i] / 26);
+				MedRemainderValue = (int)(BytesOfPrimary[i] % 26);
+				BytesForExport[BytesOfLocalLocation + i] = (byte)(MedQuotientValue + 65);
+				BytesForExport[BytesOfLocalLocation + i + 1] = (byte)(MedRemainderValue + 65);
 				BytesOfLocalLocation ++;
 				if(i == (BytesOfPrimary.Length - 1) && BytesForExport.Length > (BytesOfLocalLocation + i + 1))
-					BytesForExport[BytesOfLocalLocation + i + 1] = (byte)(localInteger3);
+					BytesForExport[BytesOfLocalLocation + i + 1] = (byte)(TobeRetLastValue);
 			}
 			SecondaryString = PrimaryString_UTF8.GetString(BytesForExport);
 			return SecondaryString.Replace("\0", "");
@@ -703,13 +703,13 @@ namespace Mordor
 			int A_B= 0;
 			int MatrixStart = 0;
 			int NullOfSecondary = 0;
-			int NullLocation = 0;
+			int TobeRetLastValue = 0;
 
 			// 计算解密起始值
 			if(BytesOfPrimary.Length == 0)
 				return "";
 			MatrixStart = BytesOfPrimary[0];
-			NullLocation = BytesOfPrimary[BytesOfPrimary.Length-1];
+			TobeRetLastValue = BytesOfPrimary[BytesOfPrimary.Length-1];
 			BytesOfMatrix = UHIDMatrix(MatrixStart, BytesOfPrimary.Length);
 
 			// 获得校验数据
@@ -732,7 +732,7 @@ namespace Mordor
 					continue;
 				}
 				A_B = (BytesOfPrimary[i] - 65) * 26 + (BytesOfPrimary[i+1] - 65);
-				A_B = A_B - NullLocation - 19;
+				A_B = A_B - TobeRetLastValue - 19;
 				BytesOfSecondary[i] = (byte)A_B;
 				i = i + 2;
 			}
