@@ -115,7 +115,7 @@ namespace Mordor
 			string[] StrTokens = StrTip.Split(new char[] {'\n', '\n'});
 			SizeF Text			= new SizeF(0, 0);
 			SizeF TextSize		= new SizeF(0, 0);
-			Font Arial			= new Font("Verdana", (float)8.25, FontStyle.Regular);
+			Font Arial			= new Font("Verdana", 8.25F, FontStyle.Regular);
 			Graphics Canvas		= this.CreateGraphics();
 			int I = 0;
 			// Get the font measurments for each token and save the maximum.

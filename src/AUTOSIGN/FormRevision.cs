@@ -630,7 +630,7 @@ namespace Mordor
 			if(SourceSumValue > 255)
 				SourceSumValue = SourceSumValue % 256;
 			if(SourceSumValue > 90)
-				SourceSumValue = (int)(SourceSumValue / 3);
+				SourceSumValue = SourceSumValue / 3;
 			if(SourceSumValue < 65)
 			{
 				SourceSumValue = SourceSumValue + 26;
@@ -643,7 +643,7 @@ namespace Mordor
 			if(TobeRetLastValue > 255)
 				TobeRetLastValue = TobeRetLastValue % 256;
 			if(TobeRetLastValue > 90)
-				TobeRetLastValue = (int)(TobeRetLastValue / 3);
+				TobeRetLastValue = TobeRetLastValue / 3;
 			if(TobeRetLastValue < 65)
 			{
 				TobeRetLastValue = TobeRetLastValue + 26;
@@ -675,8 +675,8 @@ namespace Mordor
 					}
 				}
 				BytesOfPrimary[i] = (byte)(BytesOfPrimary[i] + TobeRetLastValue + 19);
-				MedQuotientValue = (int)(BytesOfPrimary[i] / 26);
-				MedRemainderValue = (int)(BytesOfPrimary[i] % 26);
+				MedQuotientValue = BytesOfPrimary[i] / 26;
+				MedRemainderValue = BytesOfPrimary[i] % 26;
 				BytesForExport[BytesOfLocalLocation + i] = (byte)(MedQuotientValue + 65);
 				BytesForExport[BytesOfLocalLocation + i + 1] = (byte)(MedRemainderValue + 65);
 				BytesOfLocalLocation ++;
@@ -714,7 +714,7 @@ namespace Mordor
 
 			// 获得校验数据
 			BytesOfSecondary = new byte[BytesOfPrimary.Length];
-			for(int i=1;i<BytesOfPrimary.Length-2;i=i+0)
+			for(int i=1;i<BytesOfPrimary.Length-2;)
 			{
 				bMatchMatrix = false;
 				for(int j=0;j<BytesOfMatrix.Length;j=j+1)
@@ -739,14 +739,14 @@ namespace Mordor
 
 			NullOfSecondary = 0;
 			for(int i=0;i<BytesOfSecondary.Length;i++)
-				if(BytesOfSecondary[i] == (byte)0)
+				if(BytesOfSecondary[i] == 0)
 					NullOfSecondary++;
 			if(NullOfSecondary != 0)
 			{
 				BytesOfPrimary = new byte[BytesOfSecondary.Length - NullOfSecondary];
 				NullOfSecondary = 0;
 				for(int i=0;i<BytesOfSecondary.Length;i++)
-					if(BytesOfSecondary[i] == (byte)0)
+					if(BytesOfSecondary[i] == 0)
 						NullOfSecondary++;
 					else
 						BytesOfPrimary[i - NullOfSecondary] = BytesOfSecondary[i];
@@ -764,7 +764,7 @@ namespace Mordor
 			byte[] SecondaryBytes = new byte[0];
 			byte[] BasicMatrix = new byte[0];
 
-			int CapacityOfMatrix = (int)Capacity/13;
+			int CapacityOfMatrix = Capacity/13;
 			int CapacityOfBasic = 0;
 			int LocationOfBasic = 0;
 
@@ -775,8 +775,7 @@ namespace Mordor
 				case (int)'O':
 				case (int)'R':
 				{
-					byte[] BasicArray = { 1 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 1 };
 					break;
 				}
 				case (int)'C':
@@ -784,8 +783,7 @@ namespace Mordor
 				case (int)'M':
 				case (int)'T':
 				{
-					byte[] BasicArray = { 3, 6 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 3, 6 };
 					break;
 				}
 				case (int)'D':
@@ -793,8 +791,7 @@ namespace Mordor
 				case (int)'L':
 				case (int)'U':
 				{
-					byte[] BasicArray = { 2, 4, 9 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 2, 4, 9 };
 					break;
 				}
 				case (int)'B':
@@ -802,8 +799,7 @@ namespace Mordor
 				case (int)'Q':
 				case (int)'S':
 				{
-					byte[] BasicArray = { 1, 2, 6, 12 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 1, 2, 6, 12 };
 					break;
 				}
 				case (int)'G':
@@ -811,8 +807,7 @@ namespace Mordor
 				case (int)'V':
 				case (int)'X':
 				{
-					byte[] BasicArray = { 1, 3, 5, 7, 9 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 1, 3, 5, 7, 9 };
 					break;
 				}
 				case (int)'F':
@@ -820,15 +815,13 @@ namespace Mordor
 				case (int)'P':
 				case (int)'Y':
 				{
-					byte[] BasicArray = { 3, 5, 7, 8, 9, 10 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 3, 5, 7, 8, 9, 10 };
 					break;
 				}
 				case (int)'W':
 				case (int)'Z':
 				{
-					byte[] BasicArray = { 1, 3, 5, 8, 10, 11, 12 };
-					BasicMatrix = BasicArray;
+					BasicMatrix = new byte[] { 1, 3, 5, 8, 10, 11, 12 };
 					break;
 				}
 			}
@@ -840,7 +833,7 @@ namespace Mordor
 			SecondaryBytes = new byte[BasicMatrix.Length * (CapacityOfMatrix + 1)];
 			for(int i=0;i<SecondaryBytes.Length;i++)
 			{
-				CapacityOfBasic = (int)(i / BasicMatrix.Length);
+				CapacityOfBasic = i / BasicMatrix.Length;
 				LocationOfBasic = (i + BasicMatrix.Length) % (BasicMatrix.Length);
 				SecondaryBytes[i] = (byte)(CapacityOfBasic * 13 + BasicMatrix[LocationOfBasic]);
 			}
