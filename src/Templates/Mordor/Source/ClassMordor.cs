@@ -137,22 +137,22 @@ namespace Mordor
 		/// <returns></returns>
 		public string GenerateMordors(XmlDocument TestingElementDoc)
 		{
-			string modeify;	
+			string modifyStyle;	
 			if(TestingElementDoc.DocumentElement.ChildNodes.Count==0)
 				return "";
 			if(!InitializeTestingElement(TestingElementDoc))
 				return "";
 			try
 			{
-				modeify = TestingElementDoc.DocumentElement.ChildNodes[0].Attributes.GetNamedItem("Arrange").Value;
+				modifyStyle = TestingElementDoc.DocumentElement.ChildNodes[0].Attributes.GetNamedItem("Arrange").Value;
 			}
 			catch
 			{
 				return "";
 			}
-			if(modeify=="")
+			if(modifyStyle=="")
 				return "";
-			return GenerateMordors(modeify);
+			return GenerateMordors(modifyStyle);
 		}
 		/// <summary>
 		/// 生成LIS的HTML字符串
@@ -162,9 +162,9 @@ namespace Mordor
 		public static string GenerateLISHTML(string HTMLFrag)
 		{
 			string Result="";
-			string[] key=new string[200];
-			string[] value=new string[200];
-			int nInt=0;
+			string[] key=new string[MaxCount];
+			string[] value=new string[MaxCount];
+			int ChildOffset=0;
 
 			XmlDocument doc=new XmlDocument();
 			doc.XmlResolver=null;
@@ -186,19 +186,19 @@ namespace Mordor
 			{
 				if(xn.ChildNodes[i].ChildNodes.Count>1)
 				{
-					key[i+nInt]=xn.ChildNodes[i].Name.Trim();
-					value[i+nInt]="";
+					key[i+ChildOffset]=xn.ChildNodes[i].Name.Trim();
+					value[i+ChildOffset]="";
 					for(int k=0;k<xn.ChildNodes[i].ChildNodes.Count;k++)
 					{
-						key[i+k+nInt+1]=xn.ChildNodes[i].ChildNodes[k].Name.Trim();
-						value[i+k+nInt+1]=xn.ChildNodes[i].ChildNodes[k].InnerText.Trim();
+						key[i+k+ChildOffset+1]=xn.ChildNodes[i].ChildNodes[k].Name.Trim();
+						value[i+k+ChildOffset+1]=xn.ChildNodes[i].ChildNodes[k].InnerText.Trim();
 					}
-					nInt+=xn.ChildNodes[i].ChildNodes.Count;
+					ChildOffset+=xn.ChildNodes[i].ChildNodes.Count;
 				}
 				else
 				{
-					key[i+nInt]=xn.ChildNodes[i].Name.Trim();
-					value[i+nInt]=xn.ChildNodes[i].InnerText.Trim();
+					key[i+ChildOffset]=xn.ChildNodes[i].Name.Trim();
+					value[i+ChildOffset]=xn.ChildNodes[i].InnerText.Trim();
 				}
 				
 			}
@@ -236,8 +236,8 @@ namespace Mordor
 			string strDetailSJend="</tr>";
 			string strDetailLabEnd="</table>";
 			int ItemDataCount=0;
-			int count1=0;
-			int count2=0;
+			int ItemIndex=0;
+			int RowCount=0;
 			for(int i=3;i<MaxCount;i++)
 			{
 				if(key[i]==null)
@@ -248,48 +248,48 @@ namespace Mordor
 			}
 			//计算行数
 			if((ItemDataCount/5)%2==0)
-				count2=ItemDataCount/10;
+				RowCount=ItemDataCount/10;
 			else
-				count2=ItemDataCount/10+1;
+				RowCount=ItemDataCount/10+1;
 	
-			string[,] FirstTD=new string[count2,5];/* 左边 5 个值 */
-			string[,] SecondTD=new string[count2,5];/* 右边 5 个值 */
+			string[,] FirstTD=new string[RowCount,5];/* 左边 5 个值 */
+			string[,] SecondTD=new string[RowCount,5];/* 右边 5 个值 */
 			Result=strTable+strHead;
-			for(int i=0;i<count2;i++)
+			for(int i=0;i<RowCount;i++)
 			{
-				count1=i*5+3;
-				if(value[count1]==null)
+				ItemIndex=i*5+3;
+				if(value[ItemIndex]==null)
 				{
 					continue;
 				}
-				FirstTD[i,0]=value[count1+3];
-				FirstTD[i,1]=key[count1];
-				if(value[count1+2]!="")
+				FirstTD[i,0]=value[ItemIndex+3];
+				FirstTD[i,1]=key[ItemIndex];
+				if(value[ItemIndex+2]!="")
 				{
-					FirstTD[i,2]=value[count1+1];
+					FirstTD[i,2]=value[ItemIndex+1];
 					FirstTD[i,4]="1";
 				}
 				else
-					FirstTD[i,2]=value[count1+1];
-				FirstTD[i,3]=value[count1+4];
+					FirstTD[i,2]=value[ItemIndex+1];
+				FirstTD[i,3]=value[ItemIndex+4];
 			}
-			for(int i=count2;i<count2*2;i++)
+			for(int i=RowCount;i<RowCount*2;i++)
 			{
-				count1=i*5+3;
-				if(key[count1]==null)
+				ItemIndex=i*5+3;
+				if(key[ItemIndex]==null)
 				{
 					break;
 				}
-				SecondTD[i-count2,0]=value[count1+3];
-				SecondTD[i-count2,1]=key[count1];
-				if(value[count1+2]!="")
+				SecondTD[i-RowCount,0]=value[ItemIndex+3];
+				SecondTD[i-RowCount,1]=key[ItemIndex];
+				if(value[ItemIndex+2]!="")
 				{
-					SecondTD[i-count2,2]=value[count1+1];
-					SecondTD[i-count2,4]="1";
+					SecondTD[i-RowCount,2]=value[ItemIndex+1];
+					SecondTD[i-RowCount,4]="1";
 				}
 				else
-					SecondTD[i-count2,2]=value[count1+1];
-				SecondTD[i-count2,3]=value[count1+4];
+					SecondTD[i-RowCount,2]=value[ItemIndex+1];
+				SecondTD[i-RowCount,3]=value[ItemIndex+4];
 			}
 			for(int i=0;i<FirstTD.Length/5;i++)
 			{
@@ -326,53 +326,53 @@ namespace Mordor
 			textBoxValues=new TextBox[MaxCount];
 			formats=new string[MaxCount];
 
-			ArrayList arraylist1=new ArrayList();
-			ArrayList arraylist2=new ArrayList();
-			ArrayList arraylist3=new ArrayList();
-			ArrayList arraylist4=new ArrayList();
+			ArrayList arrayHeads=new ArrayList();
+			ArrayList arrayTitles=new ArrayList();
+			ArrayList arrayValues=new ArrayList();
+			ArrayList arrayFormats=new ArrayList();
 
 			try
 			{
 				XmlNode SubItem=TestingDoc.DocumentElement.ChildNodes[0];
 				for(int i=0;i<SubItem.ChildNodes.Count;i++)
 				{
-					if(arraylist1.Count>=MaxCount)
+					if(arrayHeads.Count>=MaxCount)
 						return false;
-					arraylist1.Add("");
-					arraylist2.Add(SubItem.ChildNodes[i].Name);
-					arraylist4.Add(SubItem.ChildNodes[i].Attributes.GetNamedItem("Relay").Value);
+					arrayHeads.Add("");
+					arrayTitles.Add(SubItem.ChildNodes[i].Name);
+					arrayFormats.Add(SubItem.ChildNodes[i].Attributes.GetNamedItem("Relay").Value);
 					if(SubItem.ChildNodes[i].ChildNodes.Count==1 && SubItem.ChildNodes[i].ChildNodes[0].NodeType==XmlNodeType.Text)
-						arraylist3.Add(SampleValue+"-"+(i+1).ToString());
+						arrayValues.Add(SampleValue+"-"+(i+1).ToString());
 					else if(SubItem.ChildNodes[i].ChildNodes.Count==0)
-						arraylist3.Add(SampleValue+"-"+(i+1).ToString());
+						arrayValues.Add(SampleValue+"-"+(i+1).ToString());
 					else
 					{
-						arraylist3.Add("");
+						arrayValues.Add("");
 						for(int j=0;j<SubItem.ChildNodes[i].ChildNodes.Count;j++)
 						{
-							arraylist1.Add("  ");
-							arraylist2.Add(SubItem.ChildNodes[i].ChildNodes[j].Name);
+							arrayHeads.Add("  ");
+							arrayTitles.Add(SubItem.ChildNodes[i].ChildNodes[j].Name);
 							if(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes.Count==1 && SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[0].NodeType==XmlNodeType.Text)
 							{
-								arraylist3.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
-								arraylist4.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
+								arrayValues.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
+								arrayFormats.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
 							}
 							else if(SubItem.ChildNodes[i].ChildNodes.Count==0)
 							{
-								arraylist3.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
-								arraylist4.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
+								arrayValues.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
+								arrayFormats.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
 							}
 							else
 							{
-								arraylist3.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
-								arraylist4.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
+								arrayValues.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString());
+								arrayFormats.Add(SubItem.ChildNodes[i].ChildNodes[j].Attributes.GetNamedItem("Relay").Value);
 								for(int k=0;k<SubItem.ChildNodes[i].ChildNodes[j].ChildNodes.Count;k++)
 									if(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[k].NodeType!=XmlNodeType.Text)
 									{
-										arraylist1.Add("    ");
-										arraylist2.Add(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[k].Name);
-										arraylist3.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString()+"-"+k);
-										arraylist4.Add(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes.GetNamedItem("Relay").Value);
+										arrayHeads.Add("    ");
+										arrayTitles.Add(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[k].Name);
+										arrayValues.Add(SampleValue+"-"+(i+1).ToString()+"-"+(j+1).ToString()+"-"+k);
+										arrayFormats.Add(SubItem.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes.GetNamedItem("Relay").Value);
 									}
 							}
 						}
@@ -383,15 +383,15 @@ namespace Mordor
 			{
 				return false;
 			}
-			for(int i=0;i<arraylist1.Count;i++)
+			for(int i=0;i<arrayHeads.Count;i++)
 			{
 				labelHeads[i]=new Label();
-				labelHeads[i].Text=arraylist1[i].ToString();
+				labelHeads[i].Text=arrayHeads[i].ToString();
 				labelTitles[i]=new Label();
-				labelTitles[i].Text=arraylist2[i].ToString();
+				labelTitles[i].Text=arrayTitles[i].ToString();
 				textBoxValues[i]=new TextBox();
-				textBoxValues[i].Text=arraylist3[i].ToString();
-				formats[i]=arraylist4[i].ToString();
+				textBoxValues[i].Text=arrayValues[i].ToString();
+				formats[i]=arrayFormats[i].ToString();
 			}
 			return true;
 		}
@@ -1398,11 +1398,11 @@ namespace Mordor
 					}
 				}
 			}
-			int i3=1;
+			int iNumber=1;
 			
 			StringReturn+="<tr>";
 			StringReturn+="<td height=\"20\" width=@width  align=\"right\" valign=\"top\">西医诊断：</td>";
-			StringReturn+="<td height=\"20\"  align=\"left\"  colspan=\"3\">"+i3+"."+textBoxValues[16].Text.Trim()+"</td>";
+			StringReturn+="<td height=\"20\"  align=\"left\"  colspan=\"3\">"+iNumber+"."+textBoxValues[16].Text.Trim()+"</td>";
 			StringReturn+="</tr>";
 			int[] arry={18,20,22,24,26,28,30,32,34,36};
 			for(int i=0;i<arry.Length;i++)
@@ -1414,10 +1414,10 @@ namespace Mordor
 				if(strTemp!="" && strTemp!="-")
 					if(!strTemp.StartsWith("."))
 					{
-						i3=i3+1;
+						iNumber=iNumber+1;
 						StringReturn+="<tr>";
 						StringReturn+="<td height=\"20\" width=@width></td>";
-						StringReturn+="<td height=\"20\"  align=\"left\"  colspan=\"3\">"+i3+"."+strTemp+"</td>";
+						StringReturn+="<td height=\"20\"  align=\"left\"  colspan=\"3\">"+iNumber+"."+strTemp+"</td>";
 						StringReturn+="</tr>";
 					}
 					else
@@ -1633,8 +1633,8 @@ namespace Mordor
 			string strDetailSJend="</tr>";
 			string strDetailLabEnd="</table>";
 			int ItemDataCount=0;
-			int count1=0;
-			int count2=0;
+			int ItemIndex=0;
+			int RowCount=0;
 			for(int i=3;i<MaxCount;i++)
 			{
 				if(labelHeads[i]==null)
@@ -1645,48 +1645,48 @@ namespace Mordor
 			}
 			//计算行数
 			if((ItemDataCount/5)%2==0)
-				count2=ItemDataCount/10;
+				RowCount=ItemDataCount/10;
 			else
-				count2=ItemDataCount/10+1;
+				RowCount=ItemDataCount/10+1;
 	
-			string[,] FirstTD=new string[count2,5];/* 左边 5 个值 */
-			string[,] SecondTD=new string[count2,5];/* 右边 5 个值 */
+			string[,] FirstTD=new string[RowCount,5];/* 左边 5 个值 */
+			string[,] SecondTD=new string[RowCount,5];/* 右边 5 个值 */
 StringReturn=strTable+strHead;
-for(int i=0;i<count2;i++)
+for(int i=0;i<RowCount;i++)
 {
-	count1=i*5+3;
-	if(textBoxValues[count1]==null)
+	ItemIndex=i*5+3;
+	if(textBoxValues[ItemIndex]==null)
 	{
 		continue;
 	}
-	FirstTD[i,0]=textBoxValues[count1+3].Text;
-	FirstTD[i,1]=labelTitles[count1].Text;
-	if(textBoxValues[count1+2].Text.Trim()!="")
+	FirstTD[i,0]=textBoxValues[ItemIndex+3].Text;
+	FirstTD[i,1]=labelTitles[ItemIndex].Text;
+	if(textBoxValues[ItemIndex+2].Text.Trim()!="")
 	{
-		FirstTD[i,2]=textBoxValues[count1+1].Text;
+		FirstTD[i,2]=textBoxValues[ItemIndex+1].Text;
 		FirstTD[i,4]="1";
 	}
 	else
-		FirstTD[i,2]=textBoxValues[count1+1].Text;
-	FirstTD[i,3]=textBoxValues[count1+4].Text;
+		FirstTD[i,2]=textBoxValues[ItemIndex+1].Text;
+	FirstTD[i,3]=textBoxValues[ItemIndex+4].Text;
 }
-for(int i=count2;i<count2*2;i++)
+for(int i=RowCount;i<RowCount*2;i++)
 {
-	count1=i*5+3;
-	if(labelTitles[count1]==null)
+	ItemIndex=i*5+3;
+	if(labelTitles[ItemIndex]==null)
 	{
 		break;
 	}
-	SecondTD[i-count2,0]=textBoxValues[count1+3].Text;
-	SecondTD[i-count2,1]=labelTitles[count1].Text;
-	if(textBoxValues[count1+2].Text.Trim()!="")
+	SecondTD[i-RowCount,0]=textBoxValues[ItemIndex+3].Text;
+	SecondTD[i-RowCount,1]=labelTitles[ItemIndex].Text;
+	if(textBoxValues[ItemIndex+2].Text.Trim()!="")
 	{
-		SecondTD[i-count2,2]=textBoxValues[count1+1].Text;
-		SecondTD[i-count2,4]="1";
+		SecondTD[i-RowCount,2]=textBoxValues[ItemIndex+1].Text;
+		SecondTD[i-RowCount,4]="1";
 	}
 	else
-		SecondTD[i-count2,2]=textBoxValues[count1+1].Text;
-	SecondTD[i-count2,3]=textBoxValues[count1+4].Text;
+		SecondTD[i-RowCount,2]=textBoxValues[ItemIndex+1].Text;
+	SecondTD[i-RowCount,3]=textBoxValues[ItemIndex+4].Text;
 }
 for(int i=0;i<FirstTD.Length/5;i++)
 {
@@ -1749,7 +1749,6 @@ if (StringReturn.StartsWith("SDF1Y"))
 		private string HorizontalChineseDiagnosisFormat()
 		{
 			StringReturn="";
-			int k=1;
 			for(int i=0;i<MaxCount;i++)
 			{
 				if(labelHeads[i]==null)
