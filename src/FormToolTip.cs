@@ -115,14 +115,14 @@ namespace Mordor
 			string[] StrTokens = StrTip.Split(new char[] {'\n', '\n'});
 			SizeF Text			= new SizeF(0, 0);
 			SizeF TextSize		= new SizeF(0, 0);
-			Font Arial			= new Font("Verdana", 8.25F, FontStyle.Regular);
+			Font TipFont		= new Font("Verdana", 8.25F, FontStyle.Regular);
 			Graphics Canvas		= this.CreateGraphics();
 			int I = 0;
 			// Get the font measurments for each token and save the maximum.
 			for (I = 0; I < StrTokens.Length; I++)
 			{
 				// Get the char width of every token
-				TextSize = Canvas.MeasureString(StrTokens[I], Arial);
+				TextSize = Canvas.MeasureString(StrTokens[I], TipFont);
 				// If it more than the needed width, record it.
 				if (TextSize.Width > Text.Width)
 					Text = TextSize;
