@@ -6,7 +6,6 @@ namespace Mordor
 	using System.Windows.Forms;
 	using System.Data;
 	using System.Text;
-	using System.Runtime.CompilerServices;
 
 	/// <summary>
 	/// Summary description for FormPostil.
@@ -860,23 +859,9 @@ namespace Mordor
 			}
 		}
 
-		private System.EventHandler postilOKHandler;
-		public event System.EventHandler PostilOK
-		{
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add		{ postilOKHandler += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove	{ postilOKHandler -= value; }
-		}
+		public event System.EventHandler PostilOK;
 
-		private System.EventHandler userMessageHandler;
-		public event System.EventHandler UserMessage
-		{
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add		{ userMessageHandler += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove	{ userMessageHandler -= value; }
-		}
+		public event System.EventHandler UserMessage;
 
 		private void label_Click(object sender, System.EventArgs e)
 		{
@@ -886,7 +871,7 @@ namespace Mordor
 			{
 				if (this.textBoxModifyTo.Text.Trim() == "")
 				{
-					userMessageHandler(@"没有填写将标注的内容。",null);
+					UserMessage(@"没有填写将标注的内容。",null);
 					textBoxModifyTo.Focus();
 				}
 				else if (VisitDBPostil(ref DBUserName))	//无医生名档或无签名医生权限;
@@ -894,7 +879,7 @@ namespace Mordor
 					this.StrPaste = this.StrHeader + DBUserName + "\r\n" + 
 						labelNameAndDate.Text.Trim() + " " + 
 						textBoxModifyTo.Text.Trim() + this.StrTailer;
-					postilOKHandler(this.StrPaste,null);
+					PostilOK(this.StrPaste,null);
 					this.textBoxModifyTo.Text = "";
 					this.textBoxUserName.Text = "";
 					this.textBoxPassword.Text = "";
