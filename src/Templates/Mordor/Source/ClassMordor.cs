@@ -316,7 +316,7 @@ namespace Mordor
 			Result=Result.Replace("JiShu","#");
 			if(Result.StartsWith("SDF1Y"))
 				Result=Result.Replace("SDF1Y","");
-			return Result+strDetailLabEnd;
+			return Result;
 		}
 		#region 初始化数据
 		private bool InitializeTestingElement(XmlDocument TestingDoc)
@@ -383,6 +383,8 @@ namespace Mordor
 			{
 				return false;
 			}
+			if(arrayHeads.Count>MaxCount)
+				return false;
 			for(int i=0;i<arrayHeads.Count;i++)
 			{
 				labelHeads[i]=new Label();
@@ -1534,7 +1536,7 @@ namespace Mordor
 				}
 				else if(labelHeads[i].Text=="")
 				{
-					StringReturn+=strFirstTR+strFirstTD+labelTitles[i].Text+strSecondTD+textBoxValues[i].Text.Trim()+strTDEnd+strTREnd;
+					StringReturn+=strFirstTR+strFirstTD+labelTitles[i].Text+strTDEnd+strSecondTD+textBoxValues[i].Text.Trim()+strTDEnd+strTREnd;
 				}
 			}
 			return StringReturn+strTableEnd;
@@ -1713,7 +1715,7 @@ StringReturn=StringReturn.Replace("比例","%");
 StringReturn=StringReturn.Replace("JiShu","#");
 if (StringReturn.StartsWith("SDF1Y"))
     StringReturn = StringReturn.Replace("SDF1Y", "");
-			return StringReturn+strDetailLabEnd;
+			return StringReturn;
 		}
 		/// <summary>
 		/// 平列诊断样式 。
