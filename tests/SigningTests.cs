@@ -70,7 +70,8 @@ namespace Mordor.Tests
 			Assert.Equal(3, (int)Rows.Rows[0]["SIGN_TYPE"]);
 			Assert.Equal("入院记录", Rows.Rows[0]["SIGN_TITLE"]);
 
-			TestDatabase.Sign(NewPostil("P-2", "请复查血常规", "postil1"), "postil1", "pw1");
+			TestDatabase.Sign(NewPostil("P-2", "WBC<4.0 \"急\"", "postil1"), "postil1", "pw1");
+			Assert.Contains(" WBC&lt;4.0 &quot;急&quot;\" src=", Html);
 			Assert.Equal(1, TestDatabase.Signed("P-2").Rows.Count);
 		}
 

@@ -130,7 +130,7 @@ namespace Mordor
 								SqlQuote(DBRealName) + "', '" +
 								DBUserID + "', '" +
 								SqlQuote(this.textBoxUserName.Text.Trim()) + "', " +
-								"TO_DATE('" + ChkDate + "', 'YYYY-MM-DD HH24:MI:SS'), '" +
+								"TO_DATE('" + ChkDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "', 'YYYY-MM-DD HH24:MI:SS'), '" +
 								this.PostilUHID + "', " + PostilType + ", '" +
 								SqlQuote(this.PostilTitle) + "', '" + this.PostilSignComputerName + "', '" +
 								this.PostilSignComputerIP + "'" +
@@ -258,7 +258,7 @@ namespace Mordor
 							SqlQuote(DBRealName) + "', '" +
 							DBUserID + "', '" +
 							SqlQuote(this.textBoxUserName.Text.Trim()) + "', " +
-							"TO_DATE('" + ChkDate + "', 'YYYY-MM-DD HH24:MI:SS'), '" +
+							"TO_DATE('" + ChkDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "', 'YYYY-MM-DD HH24:MI:SS'), '" +
 							this.PostilUHID + "', " + PostilType + ", '" +
 							SqlQuote(this.PostilTitle) + "', '" + this.PostilSignComputerName + "', '" +
 							this.PostilSignComputerIP + "'" +
@@ -878,7 +878,7 @@ namespace Mordor
 				{
 					this.StrPaste = this.StrHeader + DBUserName + "\r\n" + 
 						labelNameAndDate.Text.Trim() + " " + 
-						textBoxModifyTo.Text.Trim() + this.StrTailer;
+						System.Web.HttpUtility.HtmlAttributeEncode(textBoxModifyTo.Text.Trim()) + this.StrTailer;
 					PostilOK(this.StrPaste,null);
 					this.textBoxModifyTo.Text = "";
 					this.textBoxUserName.Text = "";
