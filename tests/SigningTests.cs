@@ -80,7 +80,9 @@ namespace Mordor.Tests
 		{
 			TestDatabase.AddDoctor("revision1", "陈医生", new FormRevision().UHIDCoded("pw2"), "2");
 
-			TestDatabase.Sign(NewRevision("R-1", "发热38.5℃", "体温正常", ""), "revision1", "pw2");
+			FormRevision Revision = NewRevision("R-1", "发热38.5℃", "体温正常", "");
+			TestDatabase.Sign(Revision, "revision1", "wrong");
+			TestDatabase.Sign(Revision, "revision1", "pw2");
 
 			Assert.StartsWith("<IMG id=\"Revision\" alt=\"陈医生", Html);
 			Assert.Contains("<STRIKE><FONT color=\"#FF0000\">发热38.5℃</FONT></STRIKE>体温正常<IMG", Html);
