@@ -127,6 +127,8 @@ namespace Mordor
 				if (TextSize.Width > Text.Width)
 					Text = TextSize;
 			}
+			Canvas.Dispose();
+			TipFont.Dispose();
 			// Modify the height and width of the form
 			this.Height =  (int)(StrTokens.Length * Text.Height) + this.Height - textBoxToolTip.Height;
 			this.Width  =  (int)Text.Width + this.Width - textBoxToolTip.Width;
