@@ -18,7 +18,7 @@ namespace Mordor.Example
 		public static int Main(string[] args)
 		{
 			Console.OutputEncoding = new UTF8Encoding(false);
-			if (args.Length < 2)
+			if (args.Length < 2 || (args[0] == "postil" && args.Length < 3) || (args[0] == "revision" && args.Length < 4))
 			{
 				Console.WriteLine("用法: postil UHID TITLE [BASICDOCTOR] | revision UHID TITLE TEXT [BASICDOCTOR] | mordor FILE [VALUE ...] | lis FILE | tooltip TEXT | uhid TEXT");
 				return 1;
